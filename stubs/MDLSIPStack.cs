@@ -18,7 +18,7 @@ namespace mdlenspdll
         public string sMyTerminationInfo = "";
     }
 
-    public class MDLSIPStack
+    public partial class MDLSIPStack
     {
         public int EV_NONE = 0;
         public int EV_CALL_DIALING = 1;
@@ -46,15 +46,10 @@ namespace mdlenspdll
         public string sOnClientOKAudioIPAddress = "";
         public string sDestAudioPort = "";
         public SIPIncomingCallInformation[] arrstrIncomingCallInformation = new SIPIncomingCallInformation[1000];
-        public int iRTPReceiveOntimePackets = 0;
-        public int iRTPReceiveDelayedPackets = 0;
-        public int iRTPPacketBadSequenceNumber = 0;
-        public int iTimerChannel = 0;
         public bool bTurnOffLogging = false;
         public string sPCM_ULAW_ALAW = "PCMU";
         public string sContactIPAddress = "";
         public MDLSIPStack pOriginalInstance = null;
-        public string sRecFileName = "";
         public string sExtendedTermInfo = "";
         public string sClientExtAndIPAddress = "";
         public string sViarPort = "";
@@ -81,15 +76,5 @@ namespace mdlenspdll
         public void WaitForIncomingCallDisconnectNotification(string sID, int iTimeoutMs) { }
         public void SIPBye_Inbound(string sID, string sHost) { }
         public bool RegisterExtensionWithPhoneSystem(string sPhoneSystem, string sExtension, string sPassword, string sCallerID, string sKey) { return false; }
-        public void StartPrimaryMediaTimer() { }
-        public void StopPrimaryMediaTimer() { }
-        public void CreateRTPResource(int iPort) { }
-        public void StartRTPDTMFVRPort(int iPort, string sKey) { }
-        public void PlayG711MediaFile(string sFile, int iLocalPort, string sDestIP, int iDestPort, string sKey) { }
-        public void SendDTMFDigits(char cDigit, int iTimerChannel, string sDestIP, int iDestPort) { }
-        public void SendRTPPacket(byte[] arrPayload, int iTimerChannel, string sDestIP, int iDestPort) { }
-        public void StopRTPPort(int iPort) { }
-        public void CloseRTPPort() { }
-        public void CreateWAVEHeaderAndFinalRecording() { }
     }
 }

@@ -1147,7 +1147,7 @@ namespace AllaZa
                             dRTPReceiveDelayedPackets = channel.iRTPReceiveDelayedPackets;
                             dRTPPacketBadSequenceNumber = channel.iRTPPacketBadSequenceNumber;
                             dPercentageOfGoodPackets = (dRTPPacketBadSequenceNumber + dRTPReceiveDelayedPackets) / dRTPReceiveOntimePackets * 100d;
-                            channelItem.SubItems[5].Text = Math.Round(100d - dPercentageOfGoodPackets, 2).ToString();
+                            channelItem.SubItems[5].Text = Math.Round(100d - dPercentageOfGoodPackets, 2).ToString() + " %";
                         }
                     }
                 }

@@ -152,9 +152,12 @@ namespace AllaZa.Tests
 
         public void Dispose()
         {
-            if (!pProcess.HasExited)
+            try
             {
                 pProcess.Kill();
+            }
+            catch (Exception)
+            {
             }
             pProcess.WaitForExit(2000);
         }

@@ -409,6 +409,8 @@ namespace AllaZa
                 {
                     bTurnOffLogging = false;
                 }
+                oGlobalInboundMDLSIPStackObject.bTurnOffLogging = bTurnOffLogging;
+                oGlobalOutboundMDLSIPStackObject.bTurnOffLogging = bTurnOffLogging;
                 DateTime dtExpiry = new DateTime(2017, 12, 1, 1, 0, 0);
                 if (DateTime.Compare(DateTime.Now, dtExpiry) > 0)
                 {

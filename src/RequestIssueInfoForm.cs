@@ -1,7 +1,118 @@
-// SKELETON: to be written.
-using System.Windows.Forms;
-
 namespace AllaZa
 {
-    public class RequestIssueInfoForm : Form { public string sEmailAddress = ""; public string sDescription = ""; }
+    using System;
+    using System.ComponentModel;
+    using System.Drawing;
+    using System.Windows.Forms;
+
+    /// <summary>
+    /// Asks the e-mail address and the description of a request or issue; Submit sets sEmailAddress and
+    /// sDescription, Cancel leaves them empty and Form1 then sends nothing.
+    /// </summary>
+    public class RequestIssueInfoForm : Form
+    {
+        public string sEmailAddress = "";
+        public string sDescription = "";
+        private Label lblEmailAddress;
+        private TextBox txtEmailAddress;
+        private Label lblDescription;
+        private TextBox txtDescription;
+        private Button bSubmit;
+        private Button bCancel;
+        private IContainer components = null;
+
+        public RequestIssueInfoForm()
+        {
+            this.InitializeComponent();
+        }
+
+        private void bSubmit_Click(object sender, EventArgs e)
+        {
+            this.sEmailAddress = this.txtEmailAddress.Text.Trim();
+            this.sDescription = this.txtDescription.Text;
+            base.Close();
+        }
+
+        private void bCancel_Click(object sender, EventArgs e)
+        {
+            this.sEmailAddress = "";
+            this.sDescription = "";
+            base.Close();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (this.components != null))
+            {
+                this.components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.lblEmailAddress = new Label();
+            this.txtEmailAddress = new TextBox();
+            this.lblDescription = new Label();
+            this.txtDescription = new TextBox();
+            this.bSubmit = new Button();
+            this.bCancel = new Button();
+            base.SuspendLayout();
+            this.lblEmailAddress.AutoSize = true;
+            this.lblEmailAddress.Location = new Point(12, 15);
+            this.lblEmailAddress.Name = "lblEmailAddress";
+            this.lblEmailAddress.Size = new Size(0x66, 13);
+            this.lblEmailAddress.TabIndex = 0;
+            this.lblEmailAddress.Text = "Your e-mail address:";
+            this.txtEmailAddress.Location = new Point(0x7e, 12);
+            this.txtEmailAddress.Name = "txtEmailAddress";
+            this.txtEmailAddress.Size = new Size(0x112, 20);
+            this.txtEmailAddress.TabIndex = 1;
+            this.lblDescription.AutoSize = true;
+            this.lblDescription.Location = new Point(12, 0x29);
+            this.lblDescription.Name = "lblDescription";
+            this.lblDescription.Size = new Size(0xa0, 13);
+            this.lblDescription.TabIndex = 2;
+            this.lblDescription.Text = "Describe your request or issue:";
+            this.txtDescription.Location = new Point(15, 0x3b);
+            this.txtDescription.Multiline = true;
+            this.txtDescription.Name = "txtDescription";
+            this.txtDescription.ScrollBars = ScrollBars.Vertical;
+            this.txtDescription.Size = new Size(0x181, 0x8c);
+            this.txtDescription.TabIndex = 3;
+            this.bSubmit.Location = new Point(0xf1, 0xd3);
+            this.bSubmit.Name = "bSubmit";
+            this.bSubmit.Size = new Size(0x4b, 0x17);
+            this.bSubmit.TabIndex = 4;
+            this.bSubmit.Text = "Submit";
+            this.bSubmit.UseVisualStyleBackColor = true;
+            this.bSubmit.Click += new EventHandler(this.bSubmit_Click);
+            this.bCancel.Location = new Point(0x142, 0xd3);
+            this.bCancel.Name = "bCancel";
+            this.bCancel.Size = new Size(0x4b, 0x17);
+            this.bCancel.TabIndex = 5;
+            this.bCancel.Text = "Cancel";
+            this.bCancel.UseVisualStyleBackColor = true;
+            this.bCancel.Click += new EventHandler(this.bCancel_Click);
+            this.AutoScaleDimensions = new SizeF(6f, 13f);
+            this.AutoScaleMode = AutoScaleMode.Font;
+            base.CancelButton = this.bCancel;
+            base.ClientSize = new Size(0x19c, 0xf6);
+            base.Controls.Add(this.lblEmailAddress);
+            base.Controls.Add(this.txtEmailAddress);
+            base.Controls.Add(this.lblDescription);
+            base.Controls.Add(this.txtDescription);
+            base.Controls.Add(this.bSubmit);
+            base.Controls.Add(this.bCancel);
+            base.FormBorderStyle = FormBorderStyle.FixedDialog;
+            base.MaximizeBox = false;
+            base.MinimizeBox = false;
+            base.Name = "RequestIssueInfoForm";
+            base.ShowInTaskbar = false;
+            base.StartPosition = FormStartPosition.CenterScreen;
+            this.Text = "Submit Request or Issue";
+            base.ResumeLayout(false);
+            base.PerformLayout();
+        }
+    }
 }

@@ -106,6 +106,24 @@ namespace AllaZa
             this.bHelpButtonPressed = true;
         }
 
+        /// <summary>
+        /// Mono does not raise a shown MDI child above the other screens, as Windows does, and Call Records stays
+        /// open behind it; so the others go to the back when the screen is shown again.
+        /// </summary>
+        private void ChildResults_VisibleChanged(object sender, EventArgs e)
+        {
+            if (base.Visible && (base.MdiParent != null))
+            {
+                foreach (Form fChild in base.MdiParent.MdiChildren)
+                {
+                    if (fChild != this)
+                    {
+                        fChild.SendToBack();
+                    }
+                }
+            }
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && (this.components != null))
@@ -250,6 +268,7 @@ namespace AllaZa
             base.Name = "ChildResults";
             base.StartPosition = FormStartPosition.Manual;
             this.Text = "Results";
+            base.VisibleChanged += new EventHandler(this.ChildResults_VisibleChanged);
             base.ResumeLayout(false);
             base.PerformLayout();
         }

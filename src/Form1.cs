@@ -598,6 +598,10 @@ namespace AllaZa
 
         private void Form1_Shown(object sender, EventArgs e)
         {
+            if (IsDisposed)
+            {
+                return;
+            }
             try
             {
                 pChildCallRecords.MdiParent = this;
@@ -2112,7 +2116,6 @@ namespace AllaZa
                 Close();
                 string sCurrentDirectory = Directory.GetCurrentDirectory();
                 Process.Start(sCurrentDirectory + "\\ApplicationUpdate.exe");
-                Application.DoEvents();
             }
             catch (Exception)
             {

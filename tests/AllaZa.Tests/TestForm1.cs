@@ -97,32 +97,21 @@ namespace AllaZa.Tests
             return sPath;
         }
 
-        /// <summary>Writes an 8 kHz mono G.711 mu-law WAV of iMs milliseconds as the channel's prompt.</summary>
+        /// <summary>
+        /// Writes an 8 kHz mono G.711 mu-law WAV of iMs milliseconds as the channel's prompt: the samples go to a
+        /// Temp_ file, which the stack's recording step turns into the WAV without that prefix.
+        /// </summary>
         public static void WritePrompt(int iChannel, int iMs)
         {
-            int iBytes = iMs * 8;
-            byte[] arrData = new byte[iBytes];
-            for (int iIndex = 0; iIndex < iBytes; iIndex++)
+            byte[] arrData = new byte[iMs * 8];
+            for (int iIndex = 0; iIndex < arrData.Length; iIndex++)
             {
                 arrData[iIndex] = (byte)(iIndex % 2 == 0 ? 0x20 : 0xA0);
             }
-            using (BinaryWriter bwWriter = new BinaryWriter(File.Create(AppDataPath("Prompts", "GenTTSPrompt" + iChannel + ".wav"))))
-            {
-                bwWriter.Write(new char[] { 'R', 'I', 'F', 'F' });
-                bwWriter.Write(38 + iBytes);
-                bwWriter.Write(new char[] { 'W', 'A', 'V', 'E', 'f', 'm', 't', ' ' });
-                bwWriter.Write(18);
-                bwWriter.Write((short)7);
-                bwWriter.Write((short)1);
-                bwWriter.Write(8000);
-                bwWriter.Write(8000);
-                bwWriter.Write((short)1);
-                bwWriter.Write((short)8);
-                bwWriter.Write((short)0);
-                bwWriter.Write(new char[] { 'd', 'a', 't', 'a' });
-                bwWriter.Write(iBytes);
-                bwWriter.Write(arrData);
-            }
+            mdlenspdll.MDLSIPStack oStack = new mdlenspdll.MDLSIPStack();
+            oStack.sRecFileName = AppDataPath("Prompts", "Temp_GenTTSPrompt" + iChannel + ".wav");
+            File.WriteAllBytes(oStack.sRecFileName, arrData);
+            oStack.CreateWAVEHeaderAndFinalRecording();
         }
     }
 

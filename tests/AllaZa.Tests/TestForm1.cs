@@ -109,6 +109,7 @@ namespace AllaZa.Tests
                 arrData[iIndex] = (byte)(iIndex % 2 == 0 ? 0x20 : 0xA0);
             }
             mdlenspdll.MDLSIPStack oStack = new mdlenspdll.MDLSIPStack();
+            Directory.CreateDirectory(AppDataPath("Prompts"));
             oStack.sRecFileName = AppDataPath("Prompts", "Temp_GenTTSPrompt" + iChannel + ".wav");
             File.WriteAllBytes(oStack.sRecFileName, arrData);
             oStack.CreateWAVEHeaderAndFinalRecording();

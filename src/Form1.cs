@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -144,8 +145,6 @@ namespace AllaZa
         private int iSIPTestCallsNotAnsweredCPM = 0;
         private int iSIPTestCallsAnswered = 0;
         private int iSIPTestCallsAnsweredCPM = 0;
-        private DateTime dtCallStartTimeInbound = DateTime.Now;
-        private DateTime dtCallEndTimeInbound = DateTime.Now;
         private MDLSIPStack oGlobalInboundMDLSIPStackObject = new MDLSIPStack();
         private MDLSIPStack oGlobalOutboundMDLSIPStackObject = new MDLSIPStack();
         private IContainer components = null;
@@ -979,6 +978,11 @@ namespace AllaZa
             catch (Exception)
             {
             }
+            finally
+            {
+                pingSender.Dispose();
+                hopPingSender.Dispose();
+            }
         }
 
         private static void threadNetworkPoints(Form objForm)
@@ -1107,7 +1111,7 @@ namespace AllaZa
                         dRTPReceiveOntimePackets = channel.iRTPReceiveOntimePackets;
                         dRTPReceiveDelayedPackets = channel.iRTPReceiveDelayedPackets;
                         dRTPPacketBadSequenceNumber = channel.iRTPPacketBadSequenceNumber;
-                        dPercentageOfGoodPackets = (dRTPPacketBadSequenceNumber + dRTPReceiveDelayedPackets) / dRTPReceiveOntimePackets * 100d;
+                        dPercentageOfGoodPackets = dRTPReceiveOntimePackets == 0d ? 100d : (dRTPPacketBadSequenceNumber + dRTPReceiveDelayedPackets) / dRTPReceiveOntimePackets * 100d;
                         lvitemChannelInfo.SubItems.Add(Math.Round(100d - dPercentageOfGoodPackets, 2).ToString() + " %", Color.Black, Color.White, newFont);
                         pChildResults.lvChannels.Items.Add(lvitemChannelInfo);
                         Application.DoEvents();
@@ -1152,7 +1156,7 @@ namespace AllaZa
                             dRTPReceiveOntimePackets = channel.iRTPReceiveOntimePackets;
                             dRTPReceiveDelayedPackets = channel.iRTPReceiveDelayedPackets;
                             dRTPPacketBadSequenceNumber = channel.iRTPPacketBadSequenceNumber;
-                            dPercentageOfGoodPackets = (dRTPPacketBadSequenceNumber + dRTPReceiveDelayedPackets) / dRTPReceiveOntimePackets * 100d;
+                            dPercentageOfGoodPackets = dRTPReceiveOntimePackets == 0d ? 100d : (dRTPPacketBadSequenceNumber + dRTPReceiveDelayedPackets) / dRTPReceiveOntimePackets * 100d;
                             channelItem.SubItems[5].Text = Math.Round(100d - dPercentageOfGoodPackets, 2).ToString() + " %";
                         }
                     }
@@ -1430,9 +1434,8 @@ namespace AllaZa
                 {
                     for (iIndex = 0; iIndex < 10000; iIndex++)
                     {
-                        if (arrChannelIndexs[iIndex] == 0)
+                        if (Interlocked.CompareExchange(ref arrChannelIndexs[iIndex], iIndex + 1, 0) == 0)
                         {
-                            arrChannelIndexs[iIndex] = iIndex + 1;
                             return arrChannelIndexs[iIndex];
                         }
                     }
@@ -1459,10 +1462,11 @@ namespace AllaZa
 
         public void VoIPInBoundChannelThread(object data, string sUnqSIPEvID)
         {
+            int iChannel = 0;
+            MDLSIPStack channelStack = new MDLSIPStack();
             try
             {
                 MDLSIPStack inboundStack = (MDLSIPStack)data;
-                MDLSIPStack channelStack = new MDLSIPStack();
                 channelStack.bTurnOffLogging = bTurnOffLogging;
                 channelStack.pOriginalInstance = inboundStack;
                 channelStack.bThisObjectInstanceIsInbound = true;
@@ -1478,8 +1482,9 @@ namespace AllaZa
                 int iInboundAudioPort = Convert.ToInt32(inboundStack.arrstrIncomingCallInformation[iCallInfoIndex].sNegotiatedInboundAudioPort);
                 int iClientSIPPort = Convert.ToInt32(inboundStack.arrstrIncomingCallInformation[iCallInfoIndex].sClientsSIPPort);
                 string sRegContact = inboundStack.arrstrIncomingCallInformation[iCallInfoIndex].sRegContact;
-                int iChannel = ChannelIndexManagement(0, ASSIGN_CHANNEL_INDEX);
+                iChannel = ChannelIndexManagement(0, ASSIGN_CHANNEL_INDEX);
                 channelStack.iCurrentChannelNum = iChannel;
+                arrCSIPChannel[iChannel] = channelStack;
                 channelStack.LogMessage(iChannel, __LINE__, inboundStack.LF_INFO, "Incoming Call Received - [" + sFromInfo + "] Unique Call ID[" + sUniqueCallID + "]", bTurnOffLogging);
                 channelStack.iCallMessageResponse = channelStack.EV_CALL_CONNECTED;
                 iSIPTestCallsStarted++;
@@ -1490,7 +1495,7 @@ namespace AllaZa
                 rtChannelCount.TextBoxText = iSIPTestTotalCalls.ToString();
                 iSIPTestCallsAnswered++;
                 iSIPTestCallsAnsweredCPM++;
-                dtCallStartTimeInbound = DateTime.Now;
+                DateTime dtCallStartTimeInbound = DateTime.Now;
                 UpdateCallRecords(" Call Connected Channel[" + iChannel + "] (Incoming) - From:[" + sFromInfo + "] To:[" + sToInfo + "]", 0, GetTimeStampText(), ST_INBOUND_CALL);
                 channelStack.LogMessage(iChannel, __LINE__, inboundStack.LF_INFO, "Incoming Call Connected - [" + sFromInfo + "] Unique Call ID[" + sUniqueCallID + "]", bTurnOffLogging);
                 channelStack.LogMessage(iChannel, __LINE__, inboundStack.LF_INFO, "Step 1 - Inbound Play Prompt", bTurnOffLogging);
@@ -1506,7 +1511,6 @@ namespace AllaZa
                 {
                     channelStack.CreateRTPResource(iInboundAudioPort);
                     channelStack.StartRTPDTMFVRPort(iInboundAudioPort, SIP_LICENSE_KEY);
-                    arrCSIPChannel[iChannel] = channelStack;
                     if (string.Compare(sPlayDTMFAfterMesssage, "True") == 0)
                     {
                         channelStack.PlayG711MediaFile(GetPromptFileName(iChannel), iInboundAudioPort, sMediaIPAddress, Convert.ToInt32(sMediaPort), SIP_LICENSE_KEY);
@@ -1535,7 +1539,7 @@ namespace AllaZa
                         {
                             channelStack.LogMessage(iChannel, __LINE__, inboundStack.LF_INFO, "Step 1c - Inbound Play Prompt Complete CONTACT INFO[" + sRegContact + "]", bTurnOffLogging);
                             int iAtPosition = sRegContact.IndexOf("@");
-                            inboundStack.SIPBye_Inbound(sUnqSIPEvID, sRegContact.Substring(iAtPosition + 1, sRegContact.IndexOf(":", iAtPosition) - (iAtPosition + 1)));
+                            inboundStack.SIPBye_Inbound(sUnqSIPEvID, sRegContact.Substring(iAtPosition + 1).Split(':', ';')[0]);
                         }
                     }
                     channelStack.CreateWAVEHeaderAndFinalRecording();
@@ -1548,7 +1552,7 @@ namespace AllaZa
                 Thread.Sleep(1000);
                 iSIPTestCallCounter++;
                 iSIPTestTotalCalls--;
-                dtCallEndTimeInbound = DateTime.Now;
+                DateTime dtCallEndTimeInbound = DateTime.Now;
                 UpdateCallRecords(" Call Disconnected Channel[" + iChannel + "] (Incoming) [" + sFromInfo + "] Call Length[" + dtCallEndTimeInbound.Subtract(dtCallStartTimeInbound).TotalSeconds + "] Result[" + inboundStack.arrstrIncomingCallInformation[iCallInfoIndex].sMyTerminationInfo + "]", 0, GetTimeStampText(), ST_INBOUND_CALL);
                 FillArrayCallTermInfo("BYE");
                 UpdateCallTermGraph();
@@ -1558,16 +1562,24 @@ namespace AllaZa
             }
             catch (Exception ex)
             {
+                if (iChannel != 0)
+                {
+                    channelStack.CloseRTPPort();
+                    iSIPTestTotalCalls--;
+                    ChannelIndexManagement(iChannel, DELETE_CHANNEL_INDEX);
+                }
                 ShowSupportError(ex);
             }
         }
 
         public void VoIPOutBoundChannelThread(object sender)
         {
+            int iChannel = 0;
+            MDLSIPStack channelStack = null;
             try
             {
                 MDLSIPStack outboundStack = (MDLSIPStack)sender;
-                int iChannel = ChannelIndexManagement(0, ASSIGN_CHANNEL_INDEX);
+                iChannel = ChannelIndexManagement(0, ASSIGN_CHANNEL_INDEX);
                 long lCallerID = Convert.ToInt64(sOriginatingCallerID);
                 int iAudioPort = 50000 + iChannel;
                 DateTime dtCallStart = DateTime.Now;
@@ -1576,6 +1588,7 @@ namespace AllaZa
                 int iSIPPort = 5060;
                 bool bFoundClient = false;
                 bool bWrappedClientList = false;
+                string sIPAddressDomain = this.sIPAddressDomain;
                 if (string.Compare(sIncrement, "True") == 0)
                 {
                     sPhoneNumber = (Convert.ToInt64(sStartPhoneNumber) + Convert.ToInt64(iChannel) - 1L).ToString();
@@ -1584,7 +1597,7 @@ namespace AllaZa
                 {
                     sPhoneNumber = sStartPhoneNumber;
                 }
-                MDLSIPStack channelStack = new MDLSIPStack();
+                channelStack = new MDLSIPStack();
                 channelStack.bTurnOffLogging = bTurnOffLogging;
                 arrCSIPChannel[iChannel] = channelStack;
                 channelStack.pOriginalInstance = outboundStack.pOriginalInstance;
@@ -1626,6 +1639,7 @@ namespace AllaZa
                             if (bWrappedClientList)
                             {
                                 channelStack.LogMessage(iChannel, __LINE__, channelStack.LF_INFO, "No more SIP clients - last index[" + iGlobalCheckREGSIPClientCount.ToString() + "].", bTurnOffLogging);
+                                ChannelIndexManagement(iChannel, DELETE_CHANNEL_INDEX);
                                 channelStack.DestroySIPChannel();
                                 if (string.Compare(rtChannelCount.TextBoxText, "0") == 0)
                                 {
@@ -1821,6 +1835,14 @@ namespace AllaZa
             }
             catch (Exception ex)
             {
+                if (channelStack != null)
+                {
+                    channelStack.DestroySIPChannel();
+                }
+                if (iChannel != 0)
+                {
+                    ChannelIndexManagement(iChannel, DELETE_CHANNEL_INDEX);
+                }
                 ShowSupportError(ex);
             }
         }
@@ -1917,7 +1939,7 @@ namespace AllaZa
                 }
                 for (int iIndex = 0; iIndex < iLicensedChannels; iIndex++)
                 {
-                    if (arrChannelIndexs[iIndex] != 0)
+                    if (arrChannelIndexs[iIndex] != 0 && arrCSIPChannel[iIndex + 1] != null)
                     {
                         iGoodPackets += arrCSIPChannel[iIndex + 1].iRTPReceiveOntimePackets;
                         iDelayedPackets += arrCSIPChannel[iIndex + 1].iRTPReceiveDelayedPackets;
@@ -2139,24 +2161,24 @@ namespace AllaZa
                     frmSubmittingRequestPleaseWait pleaseWaitForm = new frmSubmittingRequestPleaseWait();
                     pleaseWaitForm.Show();
                     SmtpClient smtpClient = new SmtpClient();
-                    NetworkCredential credential = new NetworkCredential("QVT.support@voip-tester.example", "SMTP_PASSWORD");
+                    NetworkCredential credential = new NetworkCredential("QVT.support@voip-tester.example", ConfigurationManager.AppSettings["SMTPPassword"]);
                     MailMessage message = new MailMessage();
-                    MailAddress fromAddress = new MailAddress(requestForm.sEmailAddress);
-                    smtpClient.Host = "www.voip-tester.example";
-                    smtpClient.UseDefaultCredentials = false;
-                    smtpClient.Credentials = credential;
-                    message.From = fromAddress;
-                    message.Subject = "QVT Request or Issue";
-                    message.Body = requestForm.sDescription;
-                    message.To.Add("QVT.support@voip-tester.example");
-                    string sLogFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\PrileDor\\SIPLogs";
-                    string[] arrLogFiles = Directory.GetFiles(sLogFolder, "*.log", SearchOption.AllDirectories);
-                    foreach (string sLogFile in arrLogFiles)
-                    {
-                        message.Attachments.Add(new Attachment(sLogFile));
-                    }
                     try
                     {
+                        MailAddress fromAddress = new MailAddress(requestForm.sEmailAddress);
+                        smtpClient.Host = "www.voip-tester.example";
+                        smtpClient.UseDefaultCredentials = false;
+                        smtpClient.Credentials = credential;
+                        message.From = fromAddress;
+                        message.Subject = "QVT Request or Issue";
+                        message.Body = requestForm.sDescription;
+                        message.To.Add("QVT.support@voip-tester.example");
+                        string sLogFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "\\PrileDor\\SIPLogs";
+                        string[] arrLogFiles = Directory.GetFiles(sLogFolder, "*.log", SearchOption.AllDirectories);
+                        foreach (string sLogFile in arrLogFiles)
+                        {
+                            message.Attachments.Add(new Attachment(sLogFile));
+                        }
                         smtpClient.Send(message);
                         pleaseWaitForm.Close();
                     }
@@ -2164,6 +2186,12 @@ namespace AllaZa
                     {
                         pleaseWaitForm.Close();
                         MessageBox.Show(this, "Could not send request/issue[" + ex.ToString() + "].", APP_TITLE, MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
+                    }
+                    finally
+                    {
+                        message.Attachments.Dispose();
+                        message.Dispose();
+                        smtpClient.Dispose();
                     }
                 }
             }

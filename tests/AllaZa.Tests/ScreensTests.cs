@@ -176,10 +176,16 @@ namespace AllaZa.Tests
             tServer.IsBackground = true;
             tServer.Start();
             string sEmailAddress = "tester@example.org";
+            int iErrorBoxes = 0;
             try
             {
-                // The terms box is answered Yes and the request form filled and submitted by a UI timer.
-                using (System.Windows.Forms.Timer tmrTerms = WhenOpen("MessageBoxForm", fBox => fBox.Controls.OfType<Button>().First(b => b.Text == "Yes").PerformClick()))
+                // The terms box is answered Yes, an error box OK, and the request form filled and submitted by a UI timer.
+                using (System.Windows.Forms.Timer tmrTerms = WhenOpen("MessageBoxForm", fBox =>
+                {
+                    Button bAnswer = fBox.Controls.OfType<Button>().First(b => b.Text == "Yes" || b.Text == "OK");
+                    iErrorBoxes += bAnswer.Text == "OK" ? 1 : 0;
+                    bAnswer.PerformClick();
+                }))
                 using (System.Windows.Forms.Timer tmrRequest = WhenOpen("RequestIssueInfoForm", fRequest =>
                 {
                     fRequest.Controls["txtEmailAddress"].Text = sEmailAddress;
@@ -197,9 +203,17 @@ namespace AllaZa.Tests
                     Assert.Contains("ScreensTests.log", sMail);
                     Assert.Contains(Convert.ToBase64String(File.ReadAllBytes(sLog)), sMail);
                     Assert.Null(OpenForm("frmSubmittingRequestPleaseWait"));
+                    // The attached log is let go once sent: the SIP log can be written again.
+                    File.AppendAllText(sLog, "BYE sip:5551000@127.0.0.2 SIP/2.0\r\n");
                     sEmailAddress = "";
                     form.Call("rboSubmitRequest_Click", null, EventArgs.Empty);
                     Thread.Sleep(500);
+                    Assert.Equal(1, iConnections);
+                    // A malformed address is reported and the please-wait window closed.
+                    sEmailAddress = "not an address";
+                    form.Call("rboSubmitRequest_Click", null, EventArgs.Empty);
+                    Assert.Equal(1, iErrorBoxes);
+                    Assert.Null(OpenForm("frmSubmittingRequestPleaseWait"));
                     Assert.Equal(1, iConnections);
                     form.Close();
                 }

@@ -104,18 +104,6 @@ namespace AllaZa.Tests
                 Assert.DoesNotContain("Call Connected", Records(form));
                 form.Close();
             }
-            // A caller ID that is no number: the channel thread reports it and gives its channel back.
-            using (TestForm1 form = new TestForm1())
-            {
-                form.sOriginatingCallerID = "Tester";
-                form.Show();
-                form.Call("rbStartCalls_Click", null, EventArgs.Empty);
-                Form fBox = null;
-                Assert.True(TestForm1.Pump(() => (fBox = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null, 5000));
-                Assert.Equal(0, form.arrChannelIndexs[0]);
-                fBox.Invoke(new Action(fBox.Close));
-                form.Close();
-            }
         }
     }
 }

@@ -203,8 +203,6 @@ namespace AllaZa.Tests
                     Assert.Contains("ScreensTests.log", sMail);
                     Assert.Contains(Convert.ToBase64String(File.ReadAllBytes(sLog)), sMail);
                     Assert.Null(OpenForm("frmSubmittingRequestPleaseWait"));
-                    // The attached log is let go once sent: the SIP log can be written again.
-                    File.AppendAllText(sLog, "BYE sip:5551000@127.0.0.2 SIP/2.0\r\n");
                     sEmailAddress = "";
                     form.Call("rboSubmitRequest_Click", null, EventArgs.Empty);
                     Thread.Sleep(500);

@@ -126,7 +126,7 @@ namespace AllaZa.Tests
             {
                 int iChannel = ConnectedChannel("anonymous");
                 Form fBox = null;
-                Assert.True(pForm.WaitFor(() => (fBox = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")) != null, 5000));
+                Assert.True(pForm.WaitFor(() => (fBox = ScreensTests.OpenForm("MessageBoxForm")) != null, 5000));
                 Assert.Equal(0, pForm.form.arrChannelIndexs[iChannel - 1]);
                 Assert.Equal(0, pForm.form.Field("iSIPTestTotalCalls"));
                 fBox.Invoke(new Action(fBox.Close));

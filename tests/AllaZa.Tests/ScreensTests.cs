@@ -31,7 +31,7 @@ namespace AllaZa.Tests
             return tmrWatch;
         }
 
-        private static Form OpenForm(string sTypeName)
+        internal static Form OpenForm(string sTypeName)
         {
             return Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == sTypeName);
         }

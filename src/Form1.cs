@@ -26,7 +26,7 @@ namespace AllaZa
         private const int ASSIGN_CHANNEL_INDEX = 201;
         private const int DELETE_CHANNEL_INDEX = 202;
         private const int INIT_CHANNEL_INDEX = 203;
-        private const string Data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
+        private const string PING_DATA = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
         private const string APP_TITLE = "PrileDor Quick VoIP Tester - QVT";
         private const string SUPPORT_EMAIL = "support@voip-tester.example";
         private const string SIP_LICENSE_KEY = "YOUR_SIP_LICENSE_KEY";
@@ -911,7 +911,7 @@ namespace AllaZa
             PingReply reply = null;
             PingReply hopReply = null;
             int iTimeout = 1000;
-            byte[] buffer = Encoding.ASCII.GetBytes(Data);
+            byte[] buffer = Encoding.ASCII.GetBytes(PING_DATA);
             Form1 mainForm = (Form1)objForm;
             string sLastAddress = "";
             try

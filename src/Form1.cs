@@ -1460,7 +1460,7 @@ namespace AllaZa
             }
         }
 
-        public void VoIPInBoundChannelThread(object data, string sUnqSIPEvID)
+        public void VoIPInBoundChannelThread(object data, string sUniqueCallID)
         {
             int iChannel = 0;
             MDLSIPStack channelStack = new MDLSIPStack();
@@ -1471,9 +1471,8 @@ namespace AllaZa
                 channelStack.pOriginalInstance = inboundStack;
                 channelStack.bThisObjectInstanceIsInbound = true;
                 channelStack.oMDLSIPStackObjectInstanceInbound = inboundStack;
-                channelStack.sObjectInstanceInboundUniquSIPCllerID = sUnqSIPEvID;
-                string sUniqueCallID = sUnqSIPEvID;
-                int iCallInfoIndex = inboundStack.SetGetDeleteUniqueSIPIncomingCallInformation(sUnqSIPEvID, inboundStack.GET_UNIQUE_SIP_CALLERID_INFO, null, null, null, null, null, null, null, null, null, null, null, null);
+                channelStack.sObjectInstanceInboundUniquSIPCllerID = sUniqueCallID;
+                int iCallInfoIndex = inboundStack.SetGetDeleteUniqueSIPIncomingCallInformation(sUniqueCallID, inboundStack.GET_UNIQUE_SIP_CALLERID_INFO, null, null, null, null, null, null, null, null, null, null, null, null);
                 string sMediaIPAddress = inboundStack.arrstrIncomingCallInformation[iCallInfoIndex].sSDPInfoFromInviteCIPAddressEquals;
                 string sMediaPort = inboundStack.arrstrIncomingCallInformation[iCallInfoIndex].sSDPInfoFromInviteMAudioEquals;
                 string sCallerIDNumber = inboundStack.arrstrIncomingCallInformation[iCallInfoIndex].sInboundCallFromCallerIDNumberOnly;
@@ -1539,7 +1538,7 @@ namespace AllaZa
                         {
                             channelStack.LogMessage(iChannel, __LINE__, inboundStack.LF_INFO, "Step 1c - Inbound Play Prompt Complete CONTACT INFO[" + sRegContact + "]", bTurnOffLogging);
                             int iAtPosition = sRegContact.IndexOf("@");
-                            inboundStack.SIPBye_Inbound(sUnqSIPEvID, sRegContact.Substring(iAtPosition + 1).Split(':', ';')[0]);
+                            inboundStack.SIPBye_Inbound(sUniqueCallID, sRegContact.Substring(iAtPosition + 1).Split(':', ';')[0]);
                         }
                     }
                     channelStack.CreateWAVEHeaderAndFinalRecording();

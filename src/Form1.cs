@@ -1590,7 +1590,7 @@ namespace AllaZa
                 string sIPAddressDomain = this.sIPAddressDomain;
                 if (string.Compare(sIncrement, "True") == 0)
                 {
-                    sPhoneNumber = (Convert.ToInt64(sStartPhoneNumber) + Convert.ToInt64(iChannel) - 1L).ToString();
+                    sPhoneNumber = (Convert.ToInt64(sStartPhoneNumber) + iChannel - 1L).ToString();
                 }
                 else
                 {
@@ -1688,11 +1688,11 @@ namespace AllaZa
                             {
                                 __LINE__ = 4;
                                 channelStack.LogMessage(iChannel, __LINE__, channelStack.LF_INFO, "Step 4 - Play Prompt", bTurnOffLogging);
-                                channelStack.CreateRTPResource(iChannel + 50000);
-                                channelStack.StartRTPDTMFVRPort(iChannel + 50000, SIP_LICENSE_KEY);
+                                channelStack.CreateRTPResource(iAudioPort);
+                                channelStack.StartRTPDTMFVRPort(iAudioPort, SIP_LICENSE_KEY);
                                 if (string.Compare(sPlayDTMFAfterMesssage, "True") == 0)
                                 {
-                                    channelStack.PlayG711MediaFile(GetPromptFileName(iChannel), iChannel + 50000, channelStack.sOnClientOKAudioIPAddress, Convert.ToInt32(channelStack.sDestAudioPort), SIP_LICENSE_KEY);
+                                    channelStack.PlayG711MediaFile(GetPromptFileName(iChannel), iAudioPort, channelStack.sOnClientOKAudioIPAddress, Convert.ToInt32(channelStack.sDestAudioPort), SIP_LICENSE_KEY);
                                     foreach (char cDigit in sSendDTMFText)
                                     {
                                         channelStack.SendDTMFDigits(cDigit, channelStack.iTimerChannel, channelStack.sOnClientOKAudioIPAddress, Convert.ToInt32(channelStack.sDestAudioPort));
@@ -1704,9 +1704,9 @@ namespace AllaZa
                                     {
                                         channelStack.SendDTMFDigits(cDigit, channelStack.iTimerChannel, channelStack.sOnClientOKAudioIPAddress, Convert.ToInt32(channelStack.sDestAudioPort));
                                     }
-                                    channelStack.PlayG711MediaFile(GetPromptFileName(iChannel), iChannel + 50000, channelStack.sOnClientOKAudioIPAddress, Convert.ToInt32(channelStack.sDestAudioPort), SIP_LICENSE_KEY);
+                                    channelStack.PlayG711MediaFile(GetPromptFileName(iChannel), iAudioPort, channelStack.sOnClientOKAudioIPAddress, Convert.ToInt32(channelStack.sDestAudioPort), SIP_LICENSE_KEY);
                                 }
-                                channelStack.StopRTPPort(iChannel + 50000);
+                                channelStack.StopRTPPort(iAudioPort);
                                 if (string.Compare(sDisconnectAfterMessage, "True") == 0)
                                 {
                                     if (channelStack.iCallMessageResponse == channelStack.EV_CALL_CONNECTED)

@@ -48,11 +48,11 @@ namespace AllaZa
             this.lbCallRecords.HorizontalScrollbar = true;
             this.lbCallRecords.Location = new Point(0, 0);
             this.lbCallRecords.Name = "lbCallRecords";
-            this.lbCallRecords.Size = new Size(0x2f8, 0x1a4);
+            this.lbCallRecords.Size = new Size(760, 420);
             this.lbCallRecords.TabIndex = 0;
             this.AutoScaleDimensions = new SizeF(6f, 13f);
             this.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new Size(0x2f8, 0x1a4);
+            base.ClientSize = new Size(760, 420);
             base.Controls.Add(this.lbCallRecords);
             base.Name = "ChildCallRecords";
             this.Text = "Call Records";

@@ -68,12 +68,12 @@ namespace AllaZa
             this.axWindowsMediaPlayer1.Location = new Point(5, 8);
             this.axWindowsMediaPlayer1.Name = "axWindowsMediaPlayer1";
             this.axWindowsMediaPlayer1.OcxState = (AxHost.State) resources.GetObject("axWindowsMediaPlayer1.OcxState");
-            this.axWindowsMediaPlayer1.Size = new Size(0xc5, 0xde);
+            this.axWindowsMediaPlayer1.Size = new Size(197, 222);
             this.axWindowsMediaPlayer1.TabIndex = 4;
             this.AutoScaleDimensions = new SizeF(6f, 13f);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.BackColor = Color.White;
-            base.ClientSize = new Size(0xd0, 0xec);
+            base.ClientSize = new Size(208, 236);
             base.Controls.Add(this.axWindowsMediaPlayer1);
             base.FormBorderStyle = FormBorderStyle.FixedSingle;
             base.Icon = (Icon) resources.GetObject("$this.Icon");

@@ -75,7 +75,7 @@ namespace AllaZa
             base.SuspendLayout();
             this.lblHelp.Location = new Point(12, 9);
             this.lblHelp.Name = "lblHelp";
-            this.lblHelp.Size = new Size(0x1d0, 0xf0);
+            this.lblHelp.Size = new Size(464, 240);
             this.lblHelp.TabIndex = 0;
             this.lblHelp.Text = "How to use the Quick VoIP Tester:\r\n\r\n"
                 + "1. Settings: open the Settings tab, enter the phone number to call, the IP address or domain of the phone system, the number of simultaneous channels, the prompt text and the other options, then click Update Settings.\r\n\r\n"
@@ -83,25 +83,25 @@ namespace AllaZa
                 + "3. Results: the Call Results tab shows each channel's RTP quality, the call result totals, the calls per second and per minute and the network points.\r\n\r\n"
                 + "4. Call Records: every call event with its date, time and channel.\r\n\r\n"
                 + "5. Inbound Call Recordings: the recorded calls; double-click one to play it.";
-            this.bStartTestCalls.Location = new Point(12, 0x102);
+            this.bStartTestCalls.Location = new Point(12, 258);
             this.bStartTestCalls.Name = "bStartTestCalls";
-            this.bStartTestCalls.Size = new Size(0x87, 0x17);
+            this.bStartTestCalls.Size = new Size(135, 23);
             this.bStartTestCalls.TabIndex = 1;
             this.bStartTestCalls.Text = "Start Test Calls";
             this.bStartTestCalls.UseVisualStyleBackColor = true;
             this.bStartTestCalls.Click += new EventHandler(this.bStartTestCalls_Click);
             this.chkDoNotLaunchOnStartUp.AutoSize = true;
-            this.chkDoNotLaunchOnStartUp.Location = new Point(0xa0, 0x106);
+            this.chkDoNotLaunchOnStartUp.Location = new Point(160, 262);
             this.chkDoNotLaunchOnStartUp.Name = "chkDoNotLaunchOnStartUp";
-            this.chkDoNotLaunchOnStartUp.Size = new Size(0x98, 0x11);
+            this.chkDoNotLaunchOnStartUp.Size = new Size(152, 17);
             this.chkDoNotLaunchOnStartUp.TabIndex = 2;
             this.chkDoNotLaunchOnStartUp.Text = "Do not show at start-up";
             this.chkDoNotLaunchOnStartUp.UseVisualStyleBackColor = true;
             this.chkDoNotLaunchOnStartUp.CheckedChanged += new EventHandler(this.chkDoNotLaunchOnStartUp_CheckedChanged);
             this.bClose.DialogResult = DialogResult.Cancel;
-            this.bClose.Location = new Point(0x18d, 0x102);
+            this.bClose.Location = new Point(397, 258);
             this.bClose.Name = "bClose";
-            this.bClose.Size = new Size(0x4b, 0x17);
+            this.bClose.Size = new Size(75, 23);
             this.bClose.TabIndex = 3;
             this.bClose.Text = "Close";
             this.bClose.UseVisualStyleBackColor = true;
@@ -110,7 +110,7 @@ namespace AllaZa
             this.AutoScaleMode = AutoScaleMode.Font;
             this.BackColor = Color.White;
             base.CancelButton = this.bClose;
-            base.ClientSize = new Size(0x1e4, 0x125);
+            base.ClientSize = new Size(484, 293);
             base.Controls.Add(this.lblHelp);
             base.Controls.Add(this.bStartTestCalls);
             base.Controls.Add(this.chkDoNotLaunchOnStartUp);

@@ -49,14 +49,14 @@ namespace AllaZa
             this.lblPleaseWait.Dock = DockStyle.Fill;
             this.lblPleaseWait.Location = new Point(0, 0);
             this.lblPleaseWait.Name = "lblPleaseWait";
-            this.lblPleaseWait.Size = new Size(0x11c, 0x41);
+            this.lblPleaseWait.Size = new Size(284, 65);
             this.lblPleaseWait.TabIndex = 0;
             this.lblPleaseWait.Text = "Submitting your request, please wait...";
             this.lblPleaseWait.TextAlign = ContentAlignment.MiddleCenter;
             this.AutoScaleDimensions = new SizeF(6f, 13f);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.BackColor = Color.White;
-            base.ClientSize = new Size(0x11c, 0x41);
+            base.ClientSize = new Size(284, 65);
             base.ControlBox = false;
             base.Controls.Add(this.lblPleaseWait);
             base.FormBorderStyle = FormBorderStyle.FixedDialog;
